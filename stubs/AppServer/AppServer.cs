@@ -1,7 +1,8 @@
 // Stand-in for the application server that KBiDhila calls over WCF, which can't be had here.
 // It hosts IKBiDhilaWCF over NetTcp and answers each call from the values it carries and from its
-// own state: the providers' data in memory, shared by all sessions, and each session's login,
-// company and program. Run: mono AppServer.exe PORT (net.tcp://localhost:PORT/KBiDhilaWCF).
+// own state: the providers' data in memory, shared by all sessions, and each session's login and
+// company; ActualizarSalidas' printed line records the program's code with the session's id.
+// Run: mono AppServer.exe PORT (net.tcp://localhost:PORT/KBiDhilaWCF).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +19,6 @@ namespace AppServer
 
         private string user;
         private string company;
-        private string program;
 
         public static ServiceHost Open(int port)
         {
@@ -164,7 +164,6 @@ namespace AppServer
         public void ActualizarSalidas(string pStCodProg)
         {
             LoggedIn("ActualizarSalidas", pStCodProg, Id);
-            program = pStCodProg;
         }
 
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
