@@ -68,6 +68,10 @@ namespace KBiDhilaBD
         public void Set_Appserver(string valueA, string valueB) {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKBiDhilaWCF>(valueA, valueB).Channel;
         }
 
