@@ -2,9 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Midas;
 using System.ServiceModel; 
-using System.ServiceModel.Description;
-using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
 using KactusDiscovery;
 using KBiDhilaBD.ServiceReference;
 
