@@ -31,7 +31,7 @@ namespace KBiDhilaBD
         /// Text added to the exception type name when a timeout or communication error is not
         /// retried. It tells the user the idle time was exceeded and asks them to log in again.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         private string g_valueA;
         private string g_valueB;
@@ -217,7 +217,7 @@ namespace KBiDhilaBD
             catch (TimeoutException ex)
             {
                 // Timeouts are not retried here. The caller gets the inactivity message instead.
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -235,7 +235,7 @@ namespace KBiDhilaBD
                 InicializaServer();
                 return com.AS_GetProviderNames();
             }catch (TimeoutException ex){
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }catch (Exception ex){
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
@@ -252,7 +252,7 @@ namespace KBiDhilaBD
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }catch (TimeoutException ex){
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }catch (Exception ex){
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
@@ -275,7 +275,7 @@ namespace KBiDhilaBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -300,7 +300,7 @@ namespace KBiDhilaBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -372,9 +372,9 @@ namespace KBiDhilaBD
             }catch (CommunicationException ex){
                 // Generic does not reconnect on any error. Both communication errors and timeouts
                 // return the inactivity message.
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }catch (TimeoutException ex){
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }catch (Exception ex){
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
@@ -394,11 +394,11 @@ namespace KBiDhilaBD
             {
                 // The methods from here to AsignaEmpresa never retry. Transport errors are
                 // reported with the inactivity message.
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -418,11 +418,11 @@ namespace KBiDhilaBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -445,11 +445,11 @@ namespace KBiDhilaBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -471,11 +471,11 @@ namespace KBiDhilaBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -496,11 +496,11 @@ namespace KBiDhilaBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
