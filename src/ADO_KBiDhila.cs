@@ -147,7 +147,7 @@ namespace KBiDhilaBD
                 Params = "";
             }
             object[] arrparams;
-            if (Params is System.Object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 arrparams = (object[])Params;
             }else{
@@ -462,8 +462,7 @@ namespace KBiDhilaBD
             try
             {
                 object[] arrparams = (object[])pDataIN;
-                int GenerarRMTRet = com.GenerarRMT(arrparams);
-                return GenerarRMTRet;
+                return com.GenerarRMT(arrparams);
             }
             catch (FaultException ex)
             {
